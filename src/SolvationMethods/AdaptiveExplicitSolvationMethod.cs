@@ -81,7 +81,7 @@ namespace NumericalData.SolvationMethods
 
         System.Threading.CancellationTokenSource IAsyncSolvable<DiagnosticsAnswer>.AsyncSolve(SLAE system, double accur, bool startIsZero, int maxIterations, Action<DiagnosticsAnswer> asyncSuccess, Action<Exception> asyncFail, Action<OperationCanceledException> asyncCancel)
         {
-            return AsyncSolveFactory.Generate((iterations) => TraceSolve(system, accur, startIsZero, iterations), maxIterations, asyncSuccess, asyncFail, asyncCancel);
+            return AsyncSolveFactory.Generate(Microsoft.FSharp.Core.FuncConvert.FromFunc<int, DiagnosticsAnswer>((iterations) => TraceSolve(system, accur, startIsZero, iterations)), maxIterations, asyncSuccess, asyncFail, asyncCancel);
         }
 
         #endregion

@@ -310,6 +310,32 @@ namespace NumericalData.SolvationMethods
         protected TraceableIterationMethod()
         {
         }
+
+        public override Answer Solve(SLAE system, double accur, bool startIsZero, int maxIterations)
+        {
+            return ResidualAnswer(system, Iterate(accur, startIsZero, maxIterations, system.InitialMatrix, system.InitialVector), accur);
+        }
+
+        /// <summary>
+        /// Ответ с невязкой |A*x - b| исходной системы в качестве погрешности
+        /// </summary>
+        internal static Answer ResidualAnswer(SLAE system, Tuple<Vector, int> iterated, double accur)
+        {
+            Vector residual = (system.InitialMatrix * iterated.Item1.ToMatrix()).ToVector() - system.InitialVector;
+            return new Answer(iterated.Item1, iterated.Item2, Rates.FrobeniusRate(residual), accur);
+        }
+
+        /// <summary>
+        /// Решает систему, как Solve, и измеряет время расчета и изменение занятой памяти
+        /// </summary>
+        public DiagnosticsAnswer TraceSolve(SLAE system, double accur, bool startIsZero, int maxIterations)
+        {
+            long memory = GC.GetTotalMemory(false);
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            Answer answer = Solve(system, accur, startIsZero, maxIterations);
+            watch.Stop();
+            return new DiagnosticsAnswer(answer, watch.Elapsed, GC.GetTotalMemory(false) - memory);
+        }
     }
 }
 namespace NumericalData.SolvationMethods.Async
@@ -329,9 +355,9 @@ namespace NumericalData.SolvationMethods.Async
             Microsoft.FSharp.Core.FSharpFunc<output, Microsoft.FSharp.Core.Unit> asyncSuc = new AsyncAdapter.SuccessContinuation<output>(asyncSuccess);
             Microsoft.FSharp.Core.FSharpFunc<Exception, Microsoft.FSharp.Core.Unit> asyncFail_F_ = new AsyncAdapter.FailureContinuation(asyncFail);
             Microsoft.FSharp.Core.FSharpFunc<OperationCanceledException, Microsoft.FSharp.Core.Unit> asyncCancel_F_ = new AsyncAdapter.CancelContinuation(asyncCancel);
-            // Delay defers the solve until the async starts; TryCancelled makes cancellation also
-            // call the cancel callback.
-            Microsoft.FSharp.Control.FSharpAsync<output> a = Microsoft.FSharp.Control.FSharpAsync.TryCancelled<output>(Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<output>(new AsyncAdapter.SolveThunk<output, input>(solvMethod, inputData)), asyncCancel_F_);
+            // Delay defers the solve until the async starts; cancellation reaches the cancel
+            // callback only through StartWithContinuations below.
+            Microsoft.FSharp.Control.FSharpAsync<output> a = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<output>(new AsyncAdapter.SolveThunk<output, input>(solvMethod, inputData));
             // The caller owns this source and cancels the solve through it; it is not disposed
             // here.
             System.Threading.CancellationTokenSource tokenSrc = new System.Threading.CancellationTokenSource();

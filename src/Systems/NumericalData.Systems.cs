@@ -30,5 +30,18 @@ namespace NumericalData.Systems
         /// </summary>
         public SquareMatrix InitialMatrix { get { return this.coefficientMatrix; } }
         public Vector InitialVector { get { return this.bVector; } }
+        /// <summary>
+        /// Составляет систему из матрицы и вектора правых частей
+        /// </summary>
+        /// <exception cref="NumericalData.Exceptions.SLAESystemVectorDimentionException">Выбрасывается, если длина вектора не равна числу строк матрицы</exception>
+        public static SLAE Create(SquareMatrix matrix, Vector vector)
+        {
+            if (vector.Length != matrix.RowsNumber)
+                throw new NumericalData.Exceptions.SLAESystemVectorDimentionException(matrix.RowsNumber);
+            SLAE system = new SLAE();
+            system.coefficientMatrix = matrix;
+            system.bVector = vector;
+            return system;
+        }
     }
 }

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Core.CompilerServices;
 
 
 namespace NumericalData.SolvationMethods.Internal
@@ -156,8 +157,93 @@ namespace NumericalData.SolvationMethods.Internal
         }
     }
     
+    /// <summary>
+    /// The shape of a compiled F# <c>seq { for item in source -> ... }</c>: pc is 0 before the
+    /// loop, 1 inside it and 2 once it is closed; current is the element last yielded.
+    /// </summary>
+    [Serializable]
+    internal abstract class ForLoopSequence<item, output> : GeneratedSequenceBase<output>
+    {
+        public System.Collections.Generic.IEnumerator<item> @enum;
+        public int pc;
+        public output current;
+
+        protected ForLoopSequence(System.Collections.Generic.IEnumerator<item> @enum, int pc, output current)
+        {
+            this.@enum = @enum;
+            this.pc = pc;
+            this.current = current;
+        }
+
+        protected abstract System.Collections.Generic.IEnumerable<item> Source();
+
+        protected abstract output Yield(item loopItem);
+
+        public override int GenerateNext(ref System.Collections.Generic.IEnumerable<output> next)
+        {
+            if (this.pc == 0)
+            {
+                this.@enum = this.Source().GetEnumerator();
+                this.pc = 1;
+            }
+            if (this.pc == 1 && this.@enum.MoveNext())
+            {
+                this.current = this.Yield(this.@enum.Current);
+                return 1;
+            }
+            this.Close();
+            this.current = default(output);
+            return 0;
+        }
+
+        public override void Close()
+        {
+            if (this.pc == 1)
+                this.@enum.Dispose();
+            this.@enum = null;
+            this.pc = 2;
+        }
+
+        public override bool CheckClose { get { return this.pc == 1; } }
+
+        public override output LastGenerated { get { return this.current; } }
+    }
+
     internal static class IterativeSolver
     {
+        /// <summary>
+        /// Yields one zero for each element of bVec: the zero start vector.
+        /// </summary>
+        [Serializable]
+        internal sealed class VectorIndexSequence : ForLoopSequence<int, double>
+        {
+            public NumericalData.Vector bVec;
+            public int i;
+
+            public VectorIndexSequence(NumericalData.Vector bVec, int i, System.Collections.Generic.IEnumerator<int> @enum, int pc, double current)
+                : base(@enum, pc, current)
+            {
+                this.bVec = bVec;
+                this.i = i;
+            }
+
+            protected override System.Collections.Generic.IEnumerable<int> Source()
+            {
+                return Operators.OperatorIntrinsics.RangeInt32(0, 1, this.bVec.Length - 1);
+            }
+
+            protected override double Yield(int loopItem)
+            {
+                this.i = loopItem;
+                return 0d;
+            }
+
+            public override System.Collections.Generic.IEnumerator<double> GetFreshEnumerator()
+            {
+                return new VectorIndexSequence(this.bVec, 0, null, 0, 0d);
+            }
+        }
+
         /// <summary>
         /// One fixed-point step is next = bMatr * prev + bVec, with prev turned into a column
         /// matrix for the product. The loop converges only when that map contracts, and otherwise
