@@ -38,36 +38,43 @@ namespace NumericalData.SolvationMethods
 
         private Tuple<Vector, int> IterateUntilConverged(double accur, int maxIterations, Matrix startMatr, Vector startVec, SquareMatrix E, Vector prev, double prevMistake, double prevTau, double tauDelta, int iteration)
         {
-            // An infinite residual from the previous step means the iteration has diverged, so
-            // solving stops with an exception.
-            if (double.IsInfinity(prevMistake))
-                throw new SLAEInitialMatrixCantBeSolvedException();
+            // The next iteration reuses this frame, so the stack does not grow with maxIterations.
+            while (true)
+            {
+                // An infinite residual from the previous step means the iteration has diverged, so
+                // solving stops with an exception.
+                if (double.IsInfinity(prevMistake))
+                    throw new SLAEInitialMatrixCantBeSolvedException();
 
-            double tau = prevTau;
-            double mistake;
-            Vector curr;
+                double tau = prevTau;
+                double mistake;
+                Vector curr;
 
-            curr = (startMatr * prev.ToMatrix()).ToVector();
-            mistake = Rates.FrobeniusRate(curr - startVec);
+                curr = (startMatr * prev.ToMatrix()).ToVector();
+                mistake = Rates.FrobeniusRate(curr - startVec);
 
-            // When the residual falls, the step is reduced by the last change; otherwise it grows
-            // by 90 percent, e.g. 0.1 becomes 0.19.
-            if (prevMistake > mistake)
-                tau = tau - tauDelta;
-            else
-                tau = tau + tau * 0.9;
+                // When the residual falls, the step is reduced by the last change; otherwise it grows
+                // by 90 percent, e.g. 0.1 becomes 0.19.
+                if (prevMistake > mistake)
+                    tau = tau - tauDelta;
+                else
+                    tau = tau + tau * 0.9;
 
-            // The explicit update x = (E - tau*A)x + tau*b, with E the identity of the column
-            // count.
-            curr = ((E - tau * startMatr) * prev.ToMatrix()).ToVector() + tau * startVec;
+                // The explicit update x = (E - tau*A)x + tau*b, with E the identity of the column
+                // count.
+                curr = ((E - tau * startMatr) * prev.ToMatrix()).ToVector() + tau * startVec;
 
-            // Stops when successive iterates differ by at most accur, or once the counter passes
-            // maxIterations.
-            if (Rates.FrobeniusRate(curr - prev) <= accur || iteration > maxIterations)
-                return new Tuple<Vector, int>(curr, iteration);
+                // Stops when successive iterates differ by at most accur, or once the counter passes
+                // maxIterations.
+                if (Rates.FrobeniusRate(curr - prev) <= accur || iteration > maxIterations)
+                    return new Tuple<Vector, int>(curr, iteration);
 
-            // Each iteration adds a stack frame, so a large maxIterations deepens recursion.
-            return IterateUntilConverged(accur, maxIterations, startMatr, startVec, E, curr, mistake, tau, tau - prevTau, ++iteration);
+                tauDelta = tau - prevTau;
+                prev = curr;
+                prevMistake = mistake;
+                prevTau = tau;
+                ++iteration;
+            }
         }
 
         #endregion

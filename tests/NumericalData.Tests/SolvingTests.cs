@@ -41,6 +41,17 @@ namespace NumericalData.Tests
         }
 
         [Fact]
+        public void AdaptiveSolveRunsALargeIterationLimitOut()
+        {
+            // Converges so slowly that every one of the 100000 iterations runs.
+            SLAE slow = TestSystems.Create(new[] { new[] { 1d, 0d }, new[] { 0d, 1e-6 } }, 6d, 7d);
+
+            Answer answer = new AdaptiveExplicitSolvationMethod().Solve(slow, 1e-12, true, 100000);
+
+            Assert.Equal(100001, answer.IterationsNumber);
+        }
+
+        [Fact]
         public void UnsolvableSystemsAreRejected()
         {
             // Row 1 has nothing but a zero left in its only free column, 0.
