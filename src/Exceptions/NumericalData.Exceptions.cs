@@ -12,10 +12,10 @@ namespace NumericalData.Exceptions
         /// Row count the caller treated as the allowed vector dimension, exposed as Data0; stays
         /// zero when the parameterless constructor is used.
         /// </summary>
-        internal int dimensionIndex;
-        public SLAESystemVectorDimentionException(int data0)
+        internal int dimension;
+        public SLAESystemVectorDimentionException(int dimension)
         {
-            this.dimensionIndex = data0;
+            this.dimension = dimension;
         }
         public SLAESystemVectorDimentionException()
         {
@@ -29,7 +29,7 @@ namespace NumericalData.Exceptions
         /// <summary>
         /// Допустимая размерность
         /// </summary>
-        public int Data0 { get { return this.dimensionIndex; } }
+        public int Data0 { get { return this.dimension; } }
 
         /// <summary>
         /// Mixes Data0 into a zero seed with the golden-ratio constant, so equal Data0 values
@@ -86,12 +86,12 @@ namespace NumericalData.Exceptions
         internal int rowIndex;
         internal int columnIndex;
         public SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException(
-            int data0
-            , int data1
+            int rowIndex
+            , int columnIndex
             )
         {
-            this.rowIndex = data0;
-            this.columnIndex = data1;
+            this.rowIndex = rowIndex;
+            this.columnIndex = columnIndex;
         }
         public SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException()
         {

@@ -127,9 +127,9 @@ namespace NumericalData.SolvationMethods.Internal
                 this.solve = solve;
             }
             
-            public override output Invoke(IAsyncResult arg00)
+            public override output Invoke(IAsyncResult result)
             {
-                return this.solve.EndInvoke(arg00);
+                return this.solve.EndInvoke(result);
             }
 
         }
@@ -305,6 +305,6 @@ namespace NumericalData.SolvationMethods.Async
         /// source is the handle for cancelling the solve.
         /// </summary>
         [CompilationArgumentCounts(new int[] { 1, 1, 1, 1, 1, 1, 1 })]
-        CancellationTokenSource AsyncSolve(NumericalData.Systems.SLAE _arg1, double _arg2, bool _arg3, int _arg4, Action<output> _arg5, Action<Exception> _arg6, Action<OperationCanceledException> _arg7);
+        CancellationTokenSource AsyncSolve(NumericalData.Systems.SLAE system, double accur, bool startIsZero, int maxIterations, Action<output> asyncSuccess, Action<Exception> asyncFail, Action<OperationCanceledException> asyncCancel);
     }
 }
