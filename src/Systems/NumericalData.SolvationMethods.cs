@@ -113,11 +113,11 @@ namespace NumericalData.SolvationMethods
         /// <returns></returns>
         internal static Tuple<SquareMatrix, Vector> CalculateBMatrixAndBVectorWithYakobiMethod(SLAE sys)
         {
-            var rowCDL = GetRowColumnDistributionList(sys.m_InitialMatrix, new YakobiHelpers.MaxAvailableColumnIndexFunc());//поиск локальных максимумов в каждой строке
-            var uMatrixUnsorted = GetUnsortedBMatrixAndBVectorUsingDistributionList(sys.m_InitialMatrix, sys.m_InitialBVector, rowCDL);//создание искомой матрицы на основе строчных максимумов по методу Гаусса
-            var sortedMatrix = uMatrixUnsorted.Item1;
-            var b = uMatrixUnsorted.Item2;
-            SortRowsUsingDistributionList(sortedMatrix, b, rowCDL);// сортирование матрицы и вектора свободных членов результатов расчетов в расчетной ячейке Гаусса так, чтобы максимумы шли по диагонали
+            var distributionList = GetRowColumnDistributionList(sys.m_InitialMatrix, new YakobiHelpers.MaxAvailableColumnIndexFunc());//поиск локальных максимумов в каждой строке
+            var unsorted = GetUnsortedBMatrixAndBVectorUsingDistributionList(sys.m_InitialMatrix, sys.m_InitialBVector, distributionList);//создание искомой матрицы на основе строчных максимумов по методу Гаусса
+            var sortedMatrix = unsorted.Item1;
+            var b = unsorted.Item2;
+            SortRowsUsingDistributionList(sortedMatrix, b, distributionList);// сортирование матрицы и вектора свободных членов результатов расчетов в расчетной ячейке Гаусса так, чтобы максимумы шли по диагонали
             // A norm above one is treated as non-convergent and rejected before any iteration
             // begins; exactly one passes.
             if (Rates.MRate(sortedMatrix) > 1)// если норма матрицы больше единицы, то выбрасываем исключение
@@ -138,20 +138,20 @@ namespace NumericalData.SolvationMethods
         {
             // Columns still free for a pivot, starting as 0 to n-1; each chosen column is removed
             // so that no two rows get the same column.
-            List<int> source = new List<int>(Microsoft.FSharp.Core.Operators.CreateSequence(Microsoft.FSharp.Core.Operators.OperatorIntrinsics.RangeInt32(0, 1, matrix.ColumnsNumber - 1)));
+            List<int> freeColumns = new List<int>(Microsoft.FSharp.Core.Operators.CreateSequence(Microsoft.FSharp.Core.Operators.OperatorIntrinsics.RangeInt32(0, 1, matrix.ColumnsNumber - 1)));
             List<Tuple<int, int>> distList = new List<Tuple<int, int>>();
             // Rows are handled top to bottom, so earlier rows pick first and later rows may only
             // take a column that is left.
             for (int i = 0; i <= matrix.RowsNumber - 1; i++)
             {
                 Vector rowVector = matrix.GetRowVector(i);
-                int maxElemIndex = Microsoft.FSharp.Core.FSharpFunc<Vector, List<int>>.InvokeFast<List<Tuple<int, int>>, int>(searchMethod, rowVector, source, distList);
+                int maxElemIndex = Microsoft.FSharp.Core.FSharpFunc<Vector, List<int>>.InvokeFast<List<Tuple<int, int>>, int>(searchMethod, rowVector, freeColumns, distList);
                 // A zero pivot means the row has no usable nonzero entry among the free columns;
                 // this is reported with the row and column and stops the search.
                 if (rowVector[maxElemIndex] == 0) throw new NumericalData.Exceptions.SLAEInitialMatrixHasZeroAsMaxAbsoluteElementException(i, maxElemIndex);
 
                 distList.Add(new Tuple<int, int>(i, maxElemIndex));
-                source.Remove(maxElemIndex);
+                freeColumns.Remove(maxElemIndex);
             }
             return distList;
         }
@@ -168,8 +168,8 @@ namespace NumericalData.SolvationMethods
             Vector bUpd = b.Clone();
             // Builds the new rows lazily from the pivot list and writes the scaled right-hand side
             // into bUpd while doing so; ToArray forces the sequence to run completely.
-            var x = Microsoft.FSharp.Collections.SeqModule.ToArray<double[]>(new YakobiHelpers.RowScaleSequence(matrix, distributionList, bUpd, null, null, 0, null));
-            return new Tuple<SquareMatrix, Vector>(new SquareMatrix(x), bUpd);
+            var rows = Microsoft.FSharp.Collections.SeqModule.ToArray<double[]>(new YakobiHelpers.RowScaleSequence(matrix, distributionList, bUpd, null, null, 0, null));
+            return new Tuple<SquareMatrix, Vector>(new SquareMatrix(rows), bUpd);
         }
 
         /// <summary>
@@ -186,9 +186,9 @@ namespace NumericalData.SolvationMethods
             int count = distList.Count;
             for (int i = 0; i <= count - 1; i++)
             {
-                Tuple<int, int> tuple = distList[0];
-                int columnIndex = tuple.Item2;
-                int rowIndex = tuple.Item1;
+                Tuple<int, int> pair = distList[0];
+                int columnIndex = pair.Item2;
+                int rowIndex = pair.Item1;
 
                 // Swaps only when the row is off its pivot column and lies below the current step,
                 // so rows already placed are not moved again.
@@ -352,18 +352,18 @@ namespace NumericalData.SolvationMethods.Async
             ) where output : NumericalData.Systems.Answer
         {
             // Wraps the .NET callbacks as F# functions so they can serve as async continuations.
-            Microsoft.FSharp.Core.FSharpFunc<output, Microsoft.FSharp.Core.Unit> asyncSuc = new AsyncAdapter.SuccessContinuation<output>(asyncSuccess);
-            Microsoft.FSharp.Core.FSharpFunc<Exception, Microsoft.FSharp.Core.Unit> asyncFail_F_ = new AsyncAdapter.FailureContinuation(asyncFail);
-            Microsoft.FSharp.Core.FSharpFunc<OperationCanceledException, Microsoft.FSharp.Core.Unit> asyncCancel_F_ = new AsyncAdapter.CancelContinuation(asyncCancel);
+            Microsoft.FSharp.Core.FSharpFunc<output, Microsoft.FSharp.Core.Unit> successContinuation = new AsyncAdapter.SuccessContinuation<output>(asyncSuccess);
+            Microsoft.FSharp.Core.FSharpFunc<Exception, Microsoft.FSharp.Core.Unit> failContinuation = new AsyncAdapter.FailureContinuation(asyncFail);
+            Microsoft.FSharp.Core.FSharpFunc<OperationCanceledException, Microsoft.FSharp.Core.Unit> cancelContinuation = new AsyncAdapter.CancelContinuation(asyncCancel);
             // Delay defers the solve until the async starts; cancellation reaches the cancel
             // callback only through StartWithContinuations below.
-            Microsoft.FSharp.Control.FSharpAsync<output> a = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<output>(new AsyncAdapter.SolveThunk<output, input>(solvMethod, inputData));
+            Microsoft.FSharp.Control.FSharpAsync<output> solveAsync = Microsoft.FSharp.Core.ExtraTopLevelOperators.DefaultAsyncBuilder.Delay<output>(new AsyncAdapter.SolveThunk<output, input>(solvMethod, inputData));
             // The caller owns this source and cancels the solve through it; it is not disposed
             // here.
             System.Threading.CancellationTokenSource tokenSrc = new System.Threading.CancellationTokenSource();
             // Returns at once; success, failure or cancel is reported later through exactly one of
             // the callbacks.
-            Microsoft.FSharp.Control.FSharpAsync.StartWithContinuations<output>(a, asyncSuc, asyncFail_F_, asyncCancel_F_, Microsoft.FSharp.Core.FSharpOption<System.Threading.CancellationToken>.Some(tokenSrc.Token));
+            Microsoft.FSharp.Control.FSharpAsync.StartWithContinuations<output>(solveAsync, successContinuation, failContinuation, cancelContinuation, Microsoft.FSharp.Core.FSharpOption<System.Threading.CancellationToken>.Some(tokenSrc.Token));
             return tokenSrc;
         }
     }
