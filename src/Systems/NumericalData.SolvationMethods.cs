@@ -50,13 +50,9 @@ namespace NumericalData.Systems
         //конструктор копирования
         internal Answer(Answer ans) : base(ans.m_vec)
         {
-            double t = ans.Accuracy;
-            double my = ans.Mistake;
-            int c = ans.IterationsNumber;
-
-            this.accuracyValue = t;
-            this.mistakeValue = my;
-            this.iterationCount = c;
+            this.accuracyValue = ans.Accuracy;
+            this.mistakeValue = ans.Mistake;
+            this.iterationCount = ans.IterationsNumber;
         }
 
         [PropertyAnalysisWorkName("Number Of Iterations")]

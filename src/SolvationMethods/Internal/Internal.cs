@@ -88,12 +88,12 @@ namespace NumericalData.SolvationMethods.Internal
 
             public DelegateInvoker(FSharpFunc<input,output> solvMethod)
             {
-                this.@solvMethod = solvMethod;
+                this.solvMethod = solvMethod;
             }
 
             internal output Invoke(input arg)
             {
-                return this.@solvMethod.Invoke(arg);
+                return this.solvMethod.Invoke(arg);
             }
         }
 
@@ -108,13 +108,7 @@ namespace NumericalData.SolvationMethods.Internal
 
             public override IAsyncResult Invoke(Tuple<input, AsyncCallback, object> tupledArg)
             {
-                input b = tupledArg.Item1;
-
-                AsyncCallback f = tupledArg.Item2;
-
-                object i = tupledArg.Item3;
-
-                return this.solve.BeginInvoke(b, f, i);
+                return this.solve.BeginInvoke(tupledArg.Item1, tupledArg.Item2, tupledArg.Item3);
             }
         }
 
@@ -146,13 +140,13 @@ namespace NumericalData.SolvationMethods.Internal
             
             internal SolveThunk(FSharpFunc<input,output> solvMethod, input inputData)
             {
-                this.@solvMethod = solvMethod;
-                this.@inputData = inputData;
+                this.solvMethod = solvMethod;
+                this.inputData = inputData;
             }
             
             public override FSharpAsync<output> Invoke(Unit unitVar)
             {
-                return AsyncAdapter.SolveAsync<input,output>(this.@solvMethod, this.@inputData);
+                return AsyncAdapter.SolveAsync<input,output>(this.solvMethod, this.inputData);
             }
         }
     }
@@ -254,9 +248,7 @@ namespace NumericalData.SolvationMethods.Internal
         {
             while(true)
             {
-                NumericalData.Matrix matrix = prev.ToMatrix();
-                NumericalData.Vector vector = (bMatr * matrix).ToVector();
-                NumericalData.Vector next = vector + bVec;
+                NumericalData.Vector next = (bMatr * prev.ToMatrix()).ToVector() + bVec;
                 
                 // Stops on the Frobenius rate of the step difference, so accuracy is measured
                 // between successive iterates, not against the true solution or the residual.
