@@ -26,7 +26,7 @@ namespace NumericalData.SolvationMethods
 
             SquareMatrix E = MatrixGenerators<SquareMatrix>.IdentityMatrix(startMatr.ColumnsNumber);
 
-            if (startIsZero == true)
+            if (startIsZero)
                 prev = new Vector(Enumerable.Repeat(0d, startVec.Length).ToArray());
             else
                 prev = startVec;
@@ -79,7 +79,7 @@ namespace NumericalData.SolvationMethods
 
         #endregion
 
-        #region AyncSolving :
+        #region AsyncSolving :
 
         public Func<SLAE, double, bool, int, Action<DiagnosticsAnswer>, Action<Exception>, Action<OperationCanceledException>, System.Threading.CancellationTokenSource> AsyncSolve
         {
